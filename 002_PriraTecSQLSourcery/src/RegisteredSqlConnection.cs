@@ -1,0 +1,79 @@
+using System;
+
+namespace PriraTec.SQL_Sourcery {
+  [Serializable]
+  public class RegisteredSqlConnection {
+    public override string ToString() {
+      return SqlConnectionString;
+    }
+
+    string _sqlConnectionString;
+    public string SqlConnectionString { get => _sqlConnectionString; set => _sqlConnectionString = value; }
+
+    public string LoginUser {
+      get {
+        string s = SqlConnectionString;
+        // Matching is case-sensitive, so "user id" is not found and "" is returned. A null
+        // SqlConnectionString throws here.
+        int iUser = s.IndexOf("User ID");
+        if (iUser > -1) {
+          // Skips the 7-character key plus one character, normally '='. For "User
+          // ID=sa;Password=x", 0 + 8 = 8, giving "sa".
+          iUser += 8;
+          int iUserEnd = s.IndexOf(";", iUser);
+          // The last pair may lack a trailing ';', so the value runs to the end.
+          if (iUserEnd < 0) iUserEnd = s.Length;
+          string sUser = s.Substring(iUser, iUserEnd - iUser).Replace("=", "").Trim();
+          return sUser;
+        } else return "";
+      }
+    }
+
+    public string LoginPassword {
+      get {
+        string s = SqlConnectionString;
+        int iUser = s.IndexOf("Password");
+        if (iUser > -1) {
+          iUser += 9;
+          int iUserEnd = s.IndexOf(";", iUser);
+          if (iUserEnd < 0) iUserEnd = s.Length;
+          string sUser = s.Substring(iUser, iUserEnd - iUser).Replace("=", "").Trim();
+          return sUser;
+        } else return "";
+      }
+    }
+
+    public string ServerName {
+      get {
+        string s = SqlConnectionString;
+        // A missing Data Source yields "(local)" rather than "".
+        int iUser = s.IndexOf("Data Source");
+        if (iUser > -1) {
+          // 11 is only the key length, so the '=' is left for Replace to strip.
+          iUser += 11;
+          int iUserEnd = s.IndexOf(";", iUser);
+          if (iUserEnd < 0) iUserEnd = s.Length;
+          string sUser = s.Substring(iUser, iUserEnd - iUser).Replace("=", "").Trim();
+          return sUser;
+        } else return "(local)";
+      }
+    }
+
+    public string DatabaseName {
+      get {
+        string s = SqlConnectionString;
+        int iUser = s.IndexOf("Initial Catalog");
+        if (iUser > -1) {
+          iUser += 15;
+          int iUserEnd = s.IndexOf(";", iUser);
+          if (iUserEnd < 0) iUserEnd = s.Length;
+          string sUser = s.Substring(iUser, iUserEnd - iUser).Replace("=", "").Trim();
+          return sUser;
+        } else return "";
+      }
+    }
+
+    bool _isActive;
+    public bool IsActive { get => _isActive; set => _isActive = value; }
+  }
+}
