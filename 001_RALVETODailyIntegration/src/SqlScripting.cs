@@ -415,10 +415,6 @@ namespace RALVETO.DailyIntegration
                         }
                     }
                 }
-
-                // On success this returns before the completion message, which is therefore added
-                // only after the outer catch has handled an error.
-                return messages;
             }
             catch (Exception ex)
             {
