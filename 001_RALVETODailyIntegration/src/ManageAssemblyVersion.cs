@@ -154,7 +154,7 @@ namespace RALVETO.DailyIntegration
                 // Only .cs and .vb files are modified. Any other match would have an empty newText
                 // and is left alone.
                 if(filename.EndsWith(".cs", StringComparison.CurrentCulture) || filename.EndsWith(".vb", StringComparison.CurrentCulture))
-                    manager.ModifyItem(filename, lineText, newText);
+                    manager.ModifyItem(dr[0].ToString(), lineText, newText);
             }
 
             results = manager.FindAllReferences("AssemblyFileVersion(", path);
@@ -174,7 +174,7 @@ namespace RALVETO.DailyIntegration
                 }
 
                 if (filename.EndsWith(".cs", StringComparison.CurrentCulture) || filename.EndsWith(".vb", StringComparison.CurrentCulture))
-                    manager.ModifyItem(filename, lineText, newText);
+                    manager.ModifyItem(dr[0].ToString(), lineText, newText);
             }
 
             // Lines that use the Attribute suffix are rewritten to the short AssemblyFileVersion
@@ -196,7 +196,7 @@ namespace RALVETO.DailyIntegration
                 }
 
                 if (filename.EndsWith(".cs", StringComparison.CurrentCulture) || filename.EndsWith(".vb", StringComparison.CurrentCulture))
-                    manager.ModifyItem(filename, lineText, newText);
+                    manager.ModifyItem(dr[0].ToString(), lineText, newText);
             }
 
             // Gather a list of what changed and return that.
