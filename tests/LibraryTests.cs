@@ -57,6 +57,22 @@ namespace SQLSourcery.Tests
         }
 
         [Fact]
+        public void FindReferencesGoesOnPastAnUnreadableFile()
+        {
+            string root = PostgreSql.NewFolder();
+            Write(root, "A.cs", "target");
+            Write(root, "B.cs", "target");
+            string[] files = Directory.GetFiles(root, "*.cs");
+
+            // The file listed first is locked, as by another program.
+            using (File.Open(files[0], FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                DataRow row = Assert.Single(ManageReferences.FindReferences("target", root, "*.cs").Rows.Cast<DataRow>());
+                Assert.Equal(Path.GetFileName(files[1]), Path.GetFileName((string)row[0]));
+            }
+        }
+
+        [Fact]
         public void FindFilesListsMatchesAndFindFileSetReportsMissingRoot()
         {
             string root = PostgreSql.NewFolder();

@@ -40,9 +40,11 @@ CREATE FUNCTION parent_count() RETURNS bigint LANGUAGE sql AS $$SELECT count(*) 
 
                 Assert.Equal(
                     "CREATE TABLE IF NOT EXISTS parent (\n\tid integer NOT NULL,\n\tname text NOT NULL\n)\nGO\n" +
-                    "CREATE TABLE parent (\n\tid integer NOT NULL,\n\tname text DEFAULT 'none'::text NOT NULL\n)\nGO\n" +
+                    "ALTER TABLE parent ALTER COLUMN name SET DEFAULT 'none'::text\nGO\n" +
                     "CREATE INDEX parent_name_idx ON public.parent USING btree (name)\nGO\n" +
                     "CREATE UNIQUE INDEX parent_pkey ON public.parent USING btree (id)\nGO\n", read("Tables", "parent_table"));
+                string copy = PostgreSql.CreateDatabase(read("Tables", "parent_table").Replace("\nGO\n", ";\n"));
+                PostgreSql.DropDatabase(copy);
                 Assert.EndsWith("ALTER TABLE child ADD CONSTRAINT child_parent_id_fkey FOREIGN KEY (parent_id) REFERENCES parent(id)\nGO\n", read("Tables", "child_table"));
                 Assert.Equal("CREATE TRIGGER parent_touch BEFORE UPDATE ON public.parent FOR EACH ROW EXECUTE FUNCTION touch()\nGO\n", read("TableTriggers", "parent_trigger_parent_touch"));
                 Assert.StartsWith("CREATE VIEW parent_names AS\n", read("Views", "parent_names"));
@@ -64,13 +66,35 @@ CREATE FUNCTION parent_count() RETURNS bigint LANGUAGE sql AS $$SELECT count(*) 
         }
 
         [Fact]
-        public void UnknownDatabaseWritesNothing()
+        public void FunctionThatFailsToScriptIsReportedAndTheRestGoOn()
+        {
+            string database = PostgreSql.CreateDatabase("CREATE FUNCTION f1() RETURNS integer LANGUAGE sql AS 'SELECT 1'; " +
+                "CREATE FUNCTION f2() RETURNS integer LANGUAGE sql AS 'SELECT 2'; CREATE FUNCTION f3() RETURNS integer LANGUAGE sql AS 'SELECT 3'; CREATE VIEW v AS SELECT 1 AS one;");
+            try
+            {
+                // f2 is dropped once f1 is written, so f2 fails to script.
+                List<string> messages = SqlScripting.ScriptObjectsFromDatabase(PostgreSql.Host, database, PostgreSql.User, PostgreSql.Password,
+                    new[] { ScriptableDBType.UserFunctions, ScriptableDBType.Views }, PostgreSql.NewFolder(),
+                    item => { if (item == "Creating script: f1.sql") PostgreSql.Execute(database, "DROP FUNCTION f2()"); });
+
+                Assert.Contains(messages, m => m.StartsWith("Error in Scripting SQL :"));
+                Assert.Contains("Creating script: f3.sql", messages);
+                Assert.Contains("Creating script: v.sql", messages);
+            }
+            finally
+            {
+                PostgreSql.DropDatabase(database);
+            }
+        }
+
+        [Fact]
+        public void UnknownDatabaseWritesNothingAndIsReported()
         {
             string target = PostgreSql.NewFolder();
             List<string> messages = Script("sourcery_no_such_database", PostgreSql.Password, target);
 
             Assert.Empty(Directory.GetFileSystemEntries(target));
-            Assert.DoesNotContain(messages, m => m.StartsWith("Error"));
+            Assert.Equal("Error in Scripting SQL :Database [sourcery_no_such_database] not found", messages.Last());
         }
 
         [Fact]

@@ -13,11 +13,12 @@ namespace RALVETO.DailyIntegration
             error = "";
             try
             {
-                // The reader is created outside any using block, so an exception after opening
-                // leaves the file handle open until it is collected.
-                var reader = new StreamReader(fileName);
-                content = reader.ReadToEnd();
-                reader.Close();
+                // The using block closes the file even when reading it fails.
+                using (var reader = new StreamReader(fileName))
+                {
+                    content = reader.ReadToEnd();
+                    reader.Close();
+                }
             }
             catch (Exception ex)
             {
@@ -63,11 +64,16 @@ namespace RALVETO.DailyIntegration
                 {
                     error = "Error writing file: " + ex.Message;
                 }
+                finally
+                {
+                    // Closes the file when writing failed too; after Close above it does nothing.
+                    fs.Dispose();
+                }
             }
             catch (Exception ex)
             {
-                // Appends to any error set by the inner catch; on this path the error is only this
-                // outer message.
+                // Appends to any error set by the inner catch, as when closing the file fails after a
+                // failed write.
                 error += "Error writing file: " + ex.Message;
             }
             return false;

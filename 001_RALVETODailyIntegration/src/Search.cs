@@ -149,9 +149,8 @@ namespace RALVETO.DailyIntegration
                 string[] lines = ParseFile(fileName, out error);
                 if (error.Length > 0)
                 {
-                    // The first unreadable file stops the whole scan, so later files are never
-                    // searched.
-                    break;
+                    // An unreadable file is skipped, and the scan goes on to the later files.
+                    continue;
                 }
                 for (int item = 0; item < lines.Count(); item++)
                 {
@@ -175,13 +174,15 @@ namespace RALVETO.DailyIntegration
             {
                 try
                 {
-                    var r = new StreamReader(fileName);
-                    var contents = r.ReadToEnd();
-                    r.Close();
-                    // Splitting on LF keeps any CR at the end of each line; callers trim it or
-                    // strip it.
-                    string[] lines = contents.Split("\n".ToCharArray());
-                    return lines;
+                    using (var r = new StreamReader(fileName))
+                    {
+                        var contents = r.ReadToEnd();
+                        r.Close();
+                        // Splitting on LF keeps any CR at the end of each line; callers trim it or
+                        // strip it.
+                        string[] lines = contents.Split("\n".ToCharArray());
+                        return lines;
+                    }
                 }
                 catch (Exception ex)
                 {

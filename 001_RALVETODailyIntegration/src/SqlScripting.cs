@@ -97,10 +97,10 @@ namespace RALVETO.DailyIntegration
                 if (myServer.ConnectionContext.IsOpen)
                     myServer.ConnectionContext.Disconnect();
 
-                // SQL authentication is used only when both user and password are non-empty; if
-                // either is empty, the integrated login default stays in place and the other value
-                // is ignored.
-                if (!string.IsNullOrEmpty(loginUser) && !string.IsNullOrEmpty(loginPassword))
+                // SQL authentication is used whenever a user is given, even with an empty password;
+                // without a user, the integrated login default stays in place and the password is
+                // ignored.
+                if (!string.IsNullOrEmpty(loginUser))
                 {
                     myServer.ConnectionContext.LoginSecure = false;
                     myServer.ConnectionContext.Login = loginUser;
@@ -109,8 +109,8 @@ namespace RALVETO.DailyIntegration
 
                 myServer.ConnectionContext.Connect();
 
-                // An unknown database name yields null here, and every scripting step is skipped;
-                // the method still reports completion with no files written.
+                // An unknown database name yields null here; nothing is scripted and the error is
+                // reported below.
                 if (myServer.Databases[databaseName] != null)
                 {
                     ScriptingOptions so = new ScriptingOptions();
@@ -131,6 +131,8 @@ namespace RALVETO.DailyIntegration
                     triggerOptions.DriAllKeys = false;
                     triggerOptions.ExtendedProperties = true;
                     triggerOptions.Bindings = true;
+                    // The table itself is created by the main script only.
+                    triggerOptions.PrimaryObject = false;
 
                     Database myDB = myServer.Databases[databaseName];
 
@@ -336,33 +338,40 @@ namespace RALVETO.DailyIntegration
                         messages.Add("Checking user functions...");
                         if (progressCallback != null)
                             progressCallback(messages[messages.Count - 1]);
-                        // Unlike the other object types, this loop has no try block, so one
-                        // failing function goes to the outer catch and stops all remaining
-                        // scripting for this database.
                         foreach (UserDefinedFunction uf in myDB.UserDefinedFunctions)
                         {
                             if (!uf.IsSystemObject && !uf.IsEncrypted)
                             {
-                                StringCollection udfContents = uf.Script();
-                                if (udfContents != null && udfContents.Count > 0)
+                                try
                                 {
-                                    string stmt = "";
-                                    foreach (string s in udfContents)
+                                    StringCollection udfContents = uf.Script();
+                                    if (udfContents != null && udfContents.Count > 0)
                                     {
-                                        stmt += s;
-                                        stmt += "\nGO\n";
-                                    }
+                                        string stmt = "";
+                                        foreach (string s in udfContents)
+                                        {
+                                            stmt += s;
+                                            stmt += "\nGO\n";
+                                        }
 
-                                    string filename = BuildSqlFilename(targetPath, serverName, databaseName, "UserFunctions", uf.Name);
-                                    string errorMsg = "";
-                                    FileHandler.WriteFile(filename, stmt, out currentMessage, out errorMsg);
+                                        string filename = BuildSqlFilename(targetPath, serverName, databaseName, "UserFunctions", uf.Name);
+                                        string errorMsg = "";
+                                        FileHandler.WriteFile(filename, stmt, out currentMessage, out errorMsg);
 
-                                    if (currentMessage.Length > 0)
-                                    {
-                                        messages.Add(currentMessage);
-                                        if (progressCallback != null)
-                                            progressCallback(messages[messages.Count - 1]);
+                                        if (currentMessage.Length > 0)
+                                        {
+                                            messages.Add(currentMessage);
+                                            if (progressCallback != null)
+                                                progressCallback(messages[messages.Count - 1]);
+                                        }
                                     }
+                                }
+                                catch (Exception ex)
+                                {
+                                    currentMessage = "Error in Scripting SQL :" + ex.Message;
+                                    messages.Add(currentMessage);
+                                    if (progressCallback != null)
+                                        progressCallback(messages[messages.Count - 1]);
                                 }
                             }
                         }
@@ -415,6 +424,8 @@ namespace RALVETO.DailyIntegration
                         }
                     }
                 }
+                else
+                    throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Database [{0}] not found", databaseName));
             }
             catch (Exception ex)
             {
@@ -422,6 +433,8 @@ namespace RALVETO.DailyIntegration
                 messages.Add(currentMessage);
                 if (progressCallback != null)
                     progressCallback(messages[messages.Count - 1]);
+                // A run that failed does not go on to report completion.
+                return messages;
             }
             finally
             {
@@ -455,9 +468,9 @@ namespace RALVETO.DailyIntegration
                 root, serverName, databaseName, type, name);
 
             // Collapses the doubled separator made when root ends with a backslash, so "C:\out\"
-            // still gives "C:\out\SRV\...". It also collapses a leading UNC "\\", so network roots
-            // lose that prefix.
-            value = value.Replace("\\\\", "\\");
+            // still gives "C:\out\SRV\...". The first character is left out of it, so a network
+            // root keeps its leading UNC "\\".
+            value = value.Substring(0, 1) + value.Substring(1).Replace("\\\\", "\\");
             return value;
         }
     }

@@ -154,6 +154,9 @@ namespace Microsoft.SqlServer.Management.Smo
             "CASE WHEN a.attnotnull THEN ' NOT NULL' ELSE '' END, ',' || chr(10) ORDER BY a.attnum), '') || chr(10) || ')' " +
             "FROM pg_attribute a LEFT JOIN pg_attrdef d ON d.adrelid = a.attrelid AND d.adnum = a.attnum " +
             "WHERE a.attrelid = $1 AND a.attnum > 0 AND NOT a.attisdropped";
+        private const string SetDefaults = "SELECT 'ALTER TABLE ' || $1::regclass || ' ALTER COLUMN ' || quote_ident(a.attname) || ' SET DEFAULT ' || " +
+            "pg_get_expr(d.adbin, d.adrelid) FROM pg_attribute a JOIN pg_attrdef d ON d.adrelid = a.attrelid AND d.adnum = a.attnum " +
+            "WHERE a.attrelid = $1 AND $2 AND NOT a.attisdropped ORDER BY a.attnum";
 
         internal Table(Database database, uint oid, string name)
             : base(database, oid, name, null)
@@ -177,10 +180,13 @@ namespace Microsoft.SqlServer.Management.Smo
 
         /// <summary>
         /// CREATE TABLE from the columns, their types and NOT NULL; IF NOT EXISTS and the DEFAULT
-        /// clauses as the options ask. The other options change nothing on PostgreSQL.
+        /// clauses as the options ask. Without PrimaryObject, only the defaults, as ALTER TABLE.
+        /// The other options change nothing on PostgreSQL.
         /// </summary>
         public StringCollection Script(ScriptingOptions options)
         {
+            if (!options.PrimaryObject)
+                return Script(SetDefaults, Oid, options.DriDefaults);
             return Script(CreateTable, Oid, options.IncludeIfNotExists, options.DriDefaults);
         }
     }
@@ -234,11 +240,12 @@ namespace Microsoft.SqlServer.Management.Smo
     }
 
     /// <summary>
-    /// The options that SqlScripting sets; only IncludeIfNotExists and DriDefaults change a
-    /// PostgreSQL table script.
+    /// The options that SqlScripting sets; only PrimaryObject, IncludeIfNotExists and DriDefaults
+    /// change a PostgreSQL table script.
     /// </summary>
     public class ScriptingOptions
     {
+        public bool PrimaryObject { get; set; } = true;
         public bool DriAll { get; set; }
         public bool IncludeIfNotExists { get; set; }
         public bool DriDefaults { get; set; }
