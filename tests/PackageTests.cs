@@ -44,6 +44,8 @@ namespace SQLSourcery.Tests
             return PostgreSql.Host + "," + port;
         }
 
+        private static readonly string SettingsPath = Path.ChangeExtension(typeof(Configuration).Assembly.Location, ".config");
+
         private static string SqlLogin(string database, string server, string password)
         {
             return ProvisionDatabase.BuildConnectionString(database, server, false, PostgreSql.User, password);
@@ -105,9 +107,10 @@ namespace SQLSourcery.Tests
         [Fact]
         public void SavedConfigurationLoadsWithItsConnectionsAndOptions()
         {
-            Configuration config = new Configuration { TargetSqlDirectory = "/tmp/scripts", ScriptTriggers = true, ScriptUserFunctions = true };
+            Configuration config = new Configuration { TargetSqlDirectory = "/tmp/scripts", ScriptTriggers = true, ScriptUserFunctions = true, Tfs2010Password = "tfs-secret" };
             config.SqlConnections.Add(new RegisteredSqlConnection { SqlConnectionString = SqlLogin("Sales", "db1", "x"), IsActive = true });
             ConfigurationFactory.SaveConfiguration(config);
+            Assert.DoesNotContain("tfs-secret", File.ReadAllText(SettingsPath));
 
             Configuration loaded = ConfigurationFactory.LoadConfiguration();
             RegisteredSqlConnection connection = Assert.Single(loaded.SqlConnections);
@@ -116,6 +119,14 @@ namespace SQLSourcery.Tests
             Assert.Equal("/tmp/scripts", loaded.TargetSqlDirectory);
             Assert.True(loaded.ScriptTriggers && loaded.ScriptUserFunctions);
             Assert.False(loaded.ScriptTables || loaded.ScriptViews || loaded.ScriptStoredProcedures);
+            Assert.Equal("tfs-secret", loaded.Tfs2010Password);
+        }
+
+        [Fact]
+        public void SavingToALockedSettingsFileFails()
+        {
+            using (File.Open(SettingsPath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
+                Assert.Throws<IOException>(() => ConfigurationFactory.SaveConfiguration(new Configuration()));
         }
 
         [Fact]
@@ -126,6 +137,7 @@ namespace SQLSourcery.Tests
             Assert.Equal("Sales", login.DatabaseName);
             Assert.Equal(PostgreSql.User, login.LoginUser);
             Assert.Equal("p@ss", login.LoginPassword);
+            Assert.Equal("p=ss", new RegisteredSqlConnection { SqlConnectionString = SqlLogin("Sales", "db1", "p=ss") }.LoginPassword);
 
             RegisteredSqlConnection bare = new RegisteredSqlConnection { SqlConnectionString = "Trusted_Connection=Yes" };
             Assert.Equal("(local)", bare.ServerName);

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace PriraTec.SQL_Sourcery
 {
@@ -17,7 +19,7 @@ namespace PriraTec.SQL_Sourcery
                 // The settings file sits beside the assembly. Example: "Sourcery.dll" becomes
                 // "Sourcery.config".
                 string DLLLocation = Assembly.GetExecutingAssembly().Location;
-                return DLLLocation.Replace(".dll", ".config");
+                return Path.ChangeExtension(DLLLocation, ".config");
             }
 
         }
@@ -32,13 +34,18 @@ namespace PriraTec.SQL_Sourcery
                 XmlSerializer serializer = new XmlSerializer( config.GetType() );
                 // FileMode.Create truncates any existing file, so each save fully replaces the
                 // previous settings.
-                FileStream stream = File.Open( path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read );
-                serializer.Serialize( stream, config );
-                stream.Flush();
-                stream.Close();
+                using ( FileStream stream = File.Open( path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read ) )
+                {
+                    serializer.Serialize( stream, config );
+                    stream.Flush();
+                    stream.Close();
+                }
             }
             catch
-            { }
+            {
+                // A failed save reaches the caller, so the settings are not lost unseen.
+                throw;
+            }
             return config;
         }
 
@@ -57,10 +64,12 @@ namespace PriraTec.SQL_Sourcery
                     SaveConfiguration(config);
 
                 XmlSerializer serializer = new XmlSerializer(config.GetType());
-                FileStream stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read);
-                config = (Configuration)serializer.Deserialize(stream);
-                stream.Flush();
-                stream.Close();
+                using (FileStream stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    config = (Configuration)serializer.Deserialize(stream);
+                    stream.Flush();
+                    stream.Close();
+                }
                 return config;
             }
             catch
@@ -104,10 +113,20 @@ namespace PriraTec.SQL_Sourcery
             get;
             set;
         }
+        [XmlIgnore]
         public string Tfs2010Password
         {
             get;
             set;
+        }
+        /// <summary>
+        /// Tfs2010Password as the settings file holds it: encrypted for the current Windows user
+        /// (DPAPI), in base64.
+        /// </summary>
+        public string Tfs2010PasswordProtected
+        {
+            get { return Tfs2010Password == null ? null : Convert.ToBase64String( ProtectedData.Protect( Encoding.UTF8.GetBytes( Tfs2010Password ), null, DataProtectionScope.CurrentUser ) ); }
+            set { Tfs2010Password = value == null ? null : Encoding.UTF8.GetString( ProtectedData.Unprotect( Convert.FromBase64String( value ), null, DataProtectionScope.CurrentUser ) ); }
         }
 
 

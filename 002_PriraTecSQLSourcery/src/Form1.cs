@@ -90,7 +90,7 @@ namespace PriraTec.SQL_Sourcery
         private void buttonScript_Click( object sender, EventArgs e )
         {
             ReadForm();
-            ConfigurationFactory.SaveConfiguration( config );
+            SaveConfiguration();
 
             List<ScriptableDBType> types = new List<ScriptableDBType>();
             if ( config.ScriptTables )
@@ -121,7 +121,22 @@ namespace PriraTec.SQL_Sourcery
         private void Form1_FormClosing( object sender, FormClosingEventArgs e )
         {
             ReadForm();
-            ConfigurationFactory.SaveConfiguration( config );
+            SaveConfiguration();
+        }
+
+        /// <summary>
+        /// Saves the configuration; a save that fails is shown to the user.
+        /// </summary>
+        private void SaveConfiguration()
+        {
+            try
+            {
+                ConfigurationFactory.SaveConfiguration( config );
+            }
+            catch ( Exception ex )
+            {
+                MessageBox.Show( this, "The settings could not be saved: " + ex.Message, Text );
+            }
         }
     }
 }

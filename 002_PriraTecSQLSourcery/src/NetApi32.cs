@@ -108,7 +108,7 @@ namespace PriraTec.SQL_Sourcery
             ref Int32 totalentries,
             SV_101_TYPES servertype,
             [ MarshalAs( UnmanagedType.LPWStr ) ] String domain,
-            Int32 resume_handle
+            ref Int32 resume_handle
             );
 
         /// <summary>
@@ -136,6 +136,7 @@ namespace PriraTec.SQL_Sourcery
 
             Int32 entriesread = 0;
             Int32 totalentries = 0;
+            Int32 resumeHandle = 0;
 
             ArrayList serverInfo = new ArrayList();
 
@@ -143,7 +144,7 @@ namespace PriraTec.SQL_Sourcery
             bool isDone;
             NetApi32.SERVER_INFO_101 pInfo;
             Int32 lRetVal;
-            Int32 dwOffset;
+            Int64 dwOffset;
             Int32 dwIndex;
             
 
@@ -155,13 +156,13 @@ namespace PriraTec.SQL_Sourcery
                 // domain. A prefmaxlen of -1 lets the API allocate as much as it needs for all the
                 // data.
                 lRetVal = NetApi32.NetServerEnum( null, 101, out buffptr, -1,
-                    ref entriesread, ref totalentries, sv_type,null, 0 );
+                    ref entriesread, ref totalentries, sv_type,null, ref resumeHandle );
                 // Entries are read unless the call failed outright and returned nothing.
                 isDone = ( (lRetVal != 0) && (lRetVal != NetApi32.ERROR_MORE_DATA) && (entriesread <= 0) );
 
                 if ( !isDone )
                 {
-                    dwOffset = buffptr.ToInt32();
+                    dwOffset = buffptr.ToInt64();
                     for ( dwIndex = 0; dwIndex < entriesread; dwIndex++ )
                     {
                         // Entries sit one after another in the buffer, so each read moves the
@@ -195,6 +196,7 @@ namespace PriraTec.SQL_Sourcery
 
             Int32 entriesread = 0;
             Int32 totalentries = 0;
+            Int32 resumeHandle = 0;
 
             ArrayList serverInfo = new ArrayList();
 
@@ -202,7 +204,7 @@ namespace PriraTec.SQL_Sourcery
             bool isDone;
             NetApi32.SERVER_INFO_101 pInfo;
             Int32 lRetVal;
-            Int32 dwOffset;
+            Int64 dwOffset;
             Int32 dwIndex;
             
 
@@ -211,12 +213,12 @@ namespace PriraTec.SQL_Sourcery
 
                 buffptr = new IntPtr();
                 lRetVal = NetApi32.NetServerEnum( null, 101, out buffptr, -1,
-                    ref entriesread, ref totalentries, sv_type,null, 0 );
+                    ref entriesread, ref totalentries, sv_type,null, ref resumeHandle );
                 isDone = ( (lRetVal != 0) && (lRetVal != NetApi32.ERROR_MORE_DATA) && (entriesread <= 0) );
 
                 if ( !isDone )
                 {
-                    dwOffset = buffptr.ToInt32();
+                    dwOffset = buffptr.ToInt64();
                     for ( dwIndex = 0; dwIndex < entriesread; dwIndex++ )
                     {
                         pInfo = (NetApi32.SERVER_INFO_101)Marshal.PtrToStructure( new IntPtr( dwOffset ), typeof( NetApi32.SERVER_INFO_101 ) );
@@ -262,6 +264,7 @@ namespace PriraTec.SQL_Sourcery
 
             Int32 entriesread = 0;
             Int32 totalentries = 0;
+            Int32 resumeHandle = 0;
 
             ArrayList serverInfo = new ArrayList();
 
@@ -269,7 +272,7 @@ namespace PriraTec.SQL_Sourcery
             bool isDone;
             NetApi32.SERVER_INFO_101 pInfo;
             Int32 lRetVal;
-            Int32 dwOffset;
+            Int64 dwOffset;
             Int32 dwIndex;
 
 
@@ -278,12 +281,12 @@ namespace PriraTec.SQL_Sourcery
 
                 buffptr = new IntPtr();
                 lRetVal = NetApi32.NetServerEnum(null, 101, out buffptr, -1,
-                    ref entriesread, ref totalentries, ServerType, null, 0);
+                    ref entriesread, ref totalentries, ServerType, null, ref resumeHandle);
                 isDone = ((lRetVal != 0) && (lRetVal != NetApi32.ERROR_MORE_DATA) && (entriesread <= 0));
 
                 if (!isDone)
                 {
-                    dwOffset = buffptr.ToInt32();
+                    dwOffset = buffptr.ToInt64();
                     for (dwIndex = 0; dwIndex < entriesread; dwIndex++)
                     {
                         pInfo = (NetApi32.SERVER_INFO_101)Marshal.PtrToStructure(new IntPtr(dwOffset), typeof(NetApi32.SERVER_INFO_101));

@@ -117,7 +117,7 @@ namespace PriraTec.SQL_Sourcery
                     fullname = sqlServerName;
 
                 //For the local items, we want to create the (local) alias
-                if ( fullname.ToUpper().StartsWith( Environment.MachineName.ToUpper() ) )
+                if ( sqlServerName.ToUpper() == Environment.MachineName.ToUpper() )
                 {
                     if ( localResult.Length == 0 )
                         localResult += fullname.Replace( sqlServerName, "(local)" );
@@ -135,7 +135,7 @@ namespace PriraTec.SQL_Sourcery
             if ( localResult.Length > 0 && result.Length > 0 )
                 result = localResult + "|" + result;
 
-            result.Replace( "||", "|" );
+            result = result.Replace( "||", "|" );
 
             return result.Split("|".ToCharArray());
         }

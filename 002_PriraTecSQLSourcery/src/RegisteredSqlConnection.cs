@@ -34,10 +34,11 @@ namespace PriraTec.SQL_Sourcery {
         string s = SqlConnectionString;
         int iUser = s.IndexOf("Password");
         if (iUser > -1) {
+          // Skips "Password=", so an '=' inside the password is kept.
           iUser += 9;
           int iUserEnd = s.IndexOf(";", iUser);
           if (iUserEnd < 0) iUserEnd = s.Length;
-          string sUser = s.Substring(iUser, iUserEnd - iUser).Replace("=", "").Trim();
+          string sUser = s.Substring(iUser, iUserEnd - iUser).Trim();
           return sUser;
         } else return "";
       }

@@ -77,9 +77,11 @@ namespace PriraTec.SQL_Sourcery
 
             int hr = VSConstants.S_OK;
 
-            Form1 SQLWin = new Form1();
-            // The dialog is modal, so the IDE is blocked until it closes.
-            SQLWin.ShowDialog();
+            using ( Form1 SQLWin = new Form1() )
+            {
+                // The dialog is modal, so the IDE is blocked until it closes.
+                SQLWin.ShowDialog();
+            }
         }
     }
 }
