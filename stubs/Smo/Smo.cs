@@ -150,10 +150,8 @@ namespace Microsoft.SqlServer.Management.Smo
     {
         private const string CreateTable = "SELECT 'CREATE TABLE ' || CASE WHEN $2 THEN 'IF NOT EXISTS ' ELSE '' END || $1::regclass || ' (' || chr(10) || " +
             "coalesce(string_agg(chr(9) || quote_ident(a.attname) || ' ' || format_type(a.atttypid, a.atttypmod) || " +
-            "CASE WHEN $3 AND d.adbin IS NOT NULL THEN ' DEFAULT ' || pg_get_expr(d.adbin, d.adrelid) ELSE '' END || " +
             "CASE WHEN a.attnotnull THEN ' NOT NULL' ELSE '' END, ',' || chr(10) ORDER BY a.attnum), '') || chr(10) || ')' " +
-            "FROM pg_attribute a LEFT JOIN pg_attrdef d ON d.adrelid = a.attrelid AND d.adnum = a.attnum " +
-            "WHERE a.attrelid = $1 AND a.attnum > 0 AND NOT a.attisdropped";
+            "FROM pg_attribute a WHERE a.attrelid = $1 AND a.attnum > 0 AND NOT a.attisdropped";
         private const string SetDefaults = "SELECT 'ALTER TABLE ' || $1::regclass || ' ALTER COLUMN ' || quote_ident(a.attname) || ' SET DEFAULT ' || " +
             "pg_get_expr(d.adbin, d.adrelid) FROM pg_attribute a JOIN pg_attrdef d ON d.adrelid = a.attrelid AND d.adnum = a.attnum " +
             "WHERE a.attrelid = $1 AND $2 AND NOT a.attisdropped ORDER BY a.attnum";
@@ -179,15 +177,15 @@ namespace Microsoft.SqlServer.Management.Smo
         }
 
         /// <summary>
-        /// CREATE TABLE from the columns, their types and NOT NULL; IF NOT EXISTS and the DEFAULT
-        /// clauses as the options ask. Without PrimaryObject, only the defaults, as ALTER TABLE.
+        /// CREATE TABLE from the columns, their types and NOT NULL, with IF NOT EXISTS as the options
+        /// ask. Without PrimaryObject, only the defaults that DriDefaults asks for, as ALTER TABLE.
         /// The other options change nothing on PostgreSQL.
         /// </summary>
         public StringCollection Script(ScriptingOptions options)
         {
             if (!options.PrimaryObject)
                 return Script(SetDefaults, Oid, options.DriDefaults);
-            return Script(CreateTable, Oid, options.IncludeIfNotExists, options.DriDefaults);
+            return Script(CreateTable, Oid, options.IncludeIfNotExists);
         }
     }
 
