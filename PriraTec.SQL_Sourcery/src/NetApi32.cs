@@ -158,7 +158,7 @@ namespace PriraTec.SQL_Sourcery
                 lRetVal = NetApi32.NetServerEnum( null, 101, out buffptr, -1,
                     ref entriesread, ref totalentries, sv_type,null, ref resumeHandle );
                 // Entries are read unless the call failed outright and returned nothing.
-                isDone = ( (lRetVal != 0) && (lRetVal != NetApi32.ERROR_MORE_DATA) && (entriesread <= 0) );
+                isDone = ( (lRetVal != NetApi32.ERROR_SUCCESS) && (lRetVal != NetApi32.ERROR_MORE_DATA) && (entriesread <= 0) );
 
                 if ( !isDone )
                 {
@@ -214,7 +214,7 @@ namespace PriraTec.SQL_Sourcery
                 buffptr = new IntPtr();
                 lRetVal = NetApi32.NetServerEnum( null, 101, out buffptr, -1,
                     ref entriesread, ref totalentries, sv_type,null, ref resumeHandle );
-                isDone = ( (lRetVal != 0) && (lRetVal != NetApi32.ERROR_MORE_DATA) && (entriesread <= 0) );
+                isDone = ( (lRetVal != NetApi32.ERROR_SUCCESS) && (lRetVal != NetApi32.ERROR_MORE_DATA) && (entriesread <= 0) );
 
                 if ( !isDone )
                 {
@@ -282,7 +282,7 @@ namespace PriraTec.SQL_Sourcery
                 buffptr = new IntPtr();
                 lRetVal = NetApi32.NetServerEnum(null, 101, out buffptr, -1,
                     ref entriesread, ref totalentries, ServerType, null, ref resumeHandle);
-                isDone = ((lRetVal != 0) && (lRetVal != NetApi32.ERROR_MORE_DATA) && (entriesread <= 0));
+                isDone = ((lRetVal != NetApi32.ERROR_SUCCESS) && (lRetVal != NetApi32.ERROR_MORE_DATA) && (entriesread <= 0));
 
                 if (!isDone)
                 {

@@ -58,7 +58,7 @@ namespace PriraTec.SQL_Sourcery
             if ( null != mcs )
             {
                 // Create the command for the menu item
-                CommandID toolwndCommandID = new CommandID( GuidList.guidSQL_SourceryCmdSet, (int)256 );
+                CommandID toolwndCommandID = new CommandID( GuidList.guidSQL_SourceryCmdSet, 256 );
                 MenuCommand menuToolWin = new MenuCommand( new EventHandler( MenuItemCallback ), toolwndCommandID );
                 mcs.AddCommand( menuToolWin );
             }

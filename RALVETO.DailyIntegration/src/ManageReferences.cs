@@ -15,7 +15,7 @@ namespace RALVETO.DailyIntegration
         public static DataTable ListToTable(List<string> items, string tableName)
         {
             DataTable output = new DataTable(tableName);
-            output.Columns.Add(new DataColumn(tableName, "".GetType()));
+            output.Columns.Add(new DataColumn(tableName, typeof(string)));
             DataRow row;
             foreach (string item in items)
             {

@@ -111,7 +111,7 @@ namespace RALVETO.DailyIntegration
         public static DataTable CreateDataTable(string tableName, IEnumerable<string> items)
         {
             var output = new DataTable(tableName);
-            output.Columns.Add(new DataColumn("Item", "".GetType()));
+            output.Columns.Add(new DataColumn("Item", typeof(string)));
             DataRow row;
             foreach (string item in items)
             {
@@ -127,7 +127,7 @@ namespace RALVETO.DailyIntegration
         private static DataTable CreateDataTable()
         {
             return new DataTable
-                       {Columns = {new DataColumn("File Name", "".GetType()), new DataColumn("Line", int.MinValue.GetType()), new DataColumn("Target", "".GetType())}};
+                       {Columns = {new DataColumn("File Name", typeof(string)), new DataColumn("Line", typeof(int)), new DataColumn("Target", typeof(string))}};
         }
 
         private void FindAllItems()

@@ -22,18 +22,15 @@ namespace RALVETO.DailyIntegration
         {
             // Contains scans the list, so the cost grows with the product of the two list sizes.
             List<string> output = new List<string>();
-            string item;
-            foreach (string tmp in a)
+            foreach (string item in a)
             {
-                item = tmp;
                 if (b.Contains(item) && !output.Contains(item))
                     output.Add(item);
             }
             // Any item from b that is also in a was already added by the first loop, so this pass
             // adds nothing but keeps the method symmetric.
-            foreach (string tmp in b)
+            foreach (string item in b)
             {
-                item = tmp;
                 if (a.Contains(item) && !output.Contains(item))
                     output.Add(item);
             }
@@ -48,18 +45,15 @@ namespace RALVETO.DailyIntegration
         public static List<string> Union(List<string> a, List<string> b)
         {
             List<string> output = new List<string>();
-            string item;
             // Items from a come first, then new items from b; for example {x,y} and {y,z} give
             // {x,y,z}.
-            foreach (string tmp in a)
+            foreach (string item in a)
             {
-                item = tmp;
                 if (!output.Contains(item))
                     output.Add(item);
             }
-            foreach (string tmp in b)
+            foreach (string item in b)
             {
-                item = tmp;
                 if (!output.Contains(item))
                     output.Add(item);
             }
@@ -125,7 +119,7 @@ namespace RALVETO.DailyIntegration
             if (tableName.Trim().Length == 0) 
                 tableName = "Table1";
             DataTable output = new DataTable(tableName);
-            output.Columns.Add(new DataColumn("List", "".GetType()));
+            output.Columns.Add(new DataColumn("List", typeof(string)));
             DataRow row;
             foreach (string item in items)
             {
