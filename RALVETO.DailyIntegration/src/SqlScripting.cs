@@ -114,7 +114,7 @@ namespace RALVETO.DailyIntegration
                 if (myServer.Databases[databaseName] != null)
                 {
                     ScriptingOptions so = new ScriptingOptions();
-                    ScriptingOptions triggerOptions = new ScriptingOptions();
+                    ScriptingOptions extrasOptions = new ScriptingOptions();
 
                     // The main table script leaves out declarative referential integrity, because
                     // indexes and foreign keys are scripted separately and appended below, so they
@@ -126,13 +126,13 @@ namespace RALVETO.DailyIntegration
 
                     // This second pass adds defaults, extended properties and bindings without
                     // keys or constraints, which the indexes and foreign keys loops already cover.
-                    triggerOptions.DriDefaults = true;
-                    triggerOptions.DriAllConstraints = false;
-                    triggerOptions.DriAllKeys = false;
-                    triggerOptions.ExtendedProperties = true;
-                    triggerOptions.Bindings = true;
+                    extrasOptions.DriDefaults = true;
+                    extrasOptions.DriAllConstraints = false;
+                    extrasOptions.DriAllKeys = false;
+                    extrasOptions.ExtendedProperties = true;
+                    extrasOptions.Bindings = true;
                     // The table itself is created by the main script only.
-                    triggerOptions.PrimaryObject = false;
+                    extrasOptions.PrimaryObject = false;
 
                     Database myDB = myServer.Databases[databaseName];
 
@@ -161,17 +161,17 @@ namespace RALVETO.DailyIntegration
                                         string output = "";
 
                                         StringCollection script = tb.Script(so);
-                                        StringCollection triggerScript = tb.Script(triggerOptions);
+                                        StringCollection extrasScript = tb.Script(extrasOptions);
                                         StringCollection fileContents = new StringCollection();
                                         // The StringCollections are copied into arrays because
                                         // AddRange on StringCollection takes a string array.
                                         string[] fileArray = new string[script.Count];
-                                        string[] triggerArray = new string[triggerScript.Count];
+                                        string[] extrasArray = new string[extrasScript.Count];
                                         script.CopyTo(fileArray, 0);
-                                        triggerScript.CopyTo(triggerArray, 0);
+                                        extrasScript.CopyTo(extrasArray, 0);
 
                                         fileContents.AddRange(fileArray);
-                                        fileContents.AddRange(triggerArray);
+                                        fileContents.AddRange(extrasArray);
 
                                         if (fileContents != null && fileContents.Count > 0)
                                         {
