@@ -32,14 +32,14 @@ namespace PriraTec.SQL_Sourcery {
     public string LoginPassword {
       get {
         string s = SqlConnectionString;
-        int iUser = s.IndexOf("Password");
-        if (iUser > -1) {
+        int iPassword = s.IndexOf("Password");
+        if (iPassword > -1) {
           // Skips "Password=", so an '=' inside the password is kept.
-          iUser += 9;
-          int iUserEnd = s.IndexOf(";", iUser);
-          if (iUserEnd < 0) iUserEnd = s.Length;
-          string sUser = s.Substring(iUser, iUserEnd - iUser).Trim();
-          return sUser;
+          iPassword += 9;
+          int iPasswordEnd = s.IndexOf(";", iPassword);
+          if (iPasswordEnd < 0) iPasswordEnd = s.Length;
+          string sPassword = s.Substring(iPassword, iPasswordEnd - iPassword).Trim();
+          return sPassword;
         } else return "";
       }
     }
@@ -48,14 +48,14 @@ namespace PriraTec.SQL_Sourcery {
       get {
         string s = SqlConnectionString;
         // A missing Data Source yields "(local)" rather than "".
-        int iUser = s.IndexOf("Data Source");
-        if (iUser > -1) {
+        int iServer = s.IndexOf("Data Source");
+        if (iServer > -1) {
           // 11 is only the key length, so the '=' is left for Replace to strip.
-          iUser += 11;
-          int iUserEnd = s.IndexOf(";", iUser);
-          if (iUserEnd < 0) iUserEnd = s.Length;
-          string sUser = s.Substring(iUser, iUserEnd - iUser).Replace("=", "").Trim();
-          return sUser;
+          iServer += 11;
+          int iServerEnd = s.IndexOf(";", iServer);
+          if (iServerEnd < 0) iServerEnd = s.Length;
+          string sServer = s.Substring(iServer, iServerEnd - iServer).Replace("=", "").Trim();
+          return sServer;
         } else return "(local)";
       }
     }
@@ -63,13 +63,13 @@ namespace PriraTec.SQL_Sourcery {
     public string DatabaseName {
       get {
         string s = SqlConnectionString;
-        int iUser = s.IndexOf("Initial Catalog");
-        if (iUser > -1) {
-          iUser += 15;
-          int iUserEnd = s.IndexOf(";", iUser);
-          if (iUserEnd < 0) iUserEnd = s.Length;
-          string sUser = s.Substring(iUser, iUserEnd - iUser).Replace("=", "").Trim();
-          return sUser;
+        int iDatabase = s.IndexOf("Initial Catalog");
+        if (iDatabase > -1) {
+          iDatabase += 15;
+          int iDatabaseEnd = s.IndexOf(";", iDatabase);
+          if (iDatabaseEnd < 0) iDatabaseEnd = s.Length;
+          string sDatabase = s.Substring(iDatabase, iDatabaseEnd - iDatabase).Replace("=", "").Trim();
+          return sDatabase;
         } else return "";
       }
     }
