@@ -148,18 +148,18 @@ namespace PriraTec.SQL_Sourcery
         {
             string keyInstance = Environment.MachineName.ToUpper();
             string[] availablesql = ProvisionDatabase.GetAvailableSQLInstances();
-            string x = "";
+            string instance = "";
 
             //Easy case: Filter down all sql instances to those that start with the current machinename
             StringCollection instances = new StringCollection();
             for (int i = 0; i < availablesql.Length; i++)
             {
-                x = availablesql[i];
+                instance = availablesql[i];
                 // The machine name is upper-cased but StartsWith here is case-sensitive, so only
                 // entries whose name is upper-case in the list match that test.
-                if (x.StartsWith(keyInstance) || x.StartsWith(".") || x.StartsWith("(local)"))
+                if (instance.StartsWith(keyInstance) || instance.StartsWith(".") || instance.StartsWith("(local)"))
                 {
-                    instances.Add(x);
+                    instances.Add(instance);
                 }
             }
 
@@ -174,13 +174,13 @@ namespace PriraTec.SQL_Sourcery
             //(local)\SQLEXPRESS
             //machinename\SQLEXPRESS
 
-            string ConnectionStringToUse = ".\\";
+            string instanceToUse = ".\\";
             string lowermachine = Environment.MachineName.ToLower();
             string upperMachine = Environment.MachineName;
 
             // A single candidate is used exactly as listed, with its original casing.
             if (instances.Count == 1)
-                ConnectionStringToUse = instances[0];
+                instanceToUse = instances[0];
             else
             {
                 //Lowercase the instance list
@@ -190,22 +190,22 @@ namespace PriraTec.SQL_Sourcery
                 // The first match in this order wins. If nothing matches, ".\\" stays as the
                 // default.
                 if (instances.Contains(".\\"))
-                    ConnectionStringToUse = ".\\";
+                    instanceToUse = ".\\";
                 else if (instances.Contains("."))
-                    ConnectionStringToUse = ".";
+                    instanceToUse = ".";
                 else if (instances.Contains("(local)"))
-                    ConnectionStringToUse = "(local)";
+                    instanceToUse = "(local)";
                 else if (instances.Contains(lowermachine))
-                    ConnectionStringToUse = lowermachine;
+                    instanceToUse = lowermachine;
                 else if (instances.Contains(".\\sqlexpress"))
-                    ConnectionStringToUse = ".\\SQLEXPRESS";
+                    instanceToUse = ".\\SQLEXPRESS";
                 else if (instances.Contains("(local)\\sqlexpress"))
-                    ConnectionStringToUse = "(local)\\SQLEXPRESS";
+                    instanceToUse = "(local)\\SQLEXPRESS";
                 else if (instances.Contains(lowermachine + "\\sqlexpress"))
-                    ConnectionStringToUse = upperMachine + "\\SQLEXPRESS";   
+                    instanceToUse = upperMachine + "\\SQLEXPRESS";   
             }
 
-            return ConnectionStringToUse;
+            return instanceToUse;
         }
         /// <summary>
         /// Same instance choice as GetDefaultSQLInstance, wrapped in a string for the master
@@ -215,16 +215,16 @@ namespace PriraTec.SQL_Sourcery
         {
             string keyInstance = Environment.MachineName.ToUpper();
             string[] availablesql = ProvisionDatabase.GetAvailableSQLInstances();
-            string x = "";
+            string instance = "";
 
             //Easy case: Filter down all sql instances to those that start with the current machinename
             StringCollection instances = new StringCollection();
             for (int i = 0; i < availablesql.Length; i++)
             {
-                x = availablesql[i];
-                if (x.StartsWith(keyInstance) || x.StartsWith(".") || x.StartsWith("(local)"))
+                instance = availablesql[i];
+                if (instance.StartsWith(keyInstance) || instance.StartsWith(".") || instance.StartsWith("(local)"))
                 {
-                    instances.Add(x);
+                    instances.Add(instance);
                 }
             }
 
@@ -239,12 +239,12 @@ namespace PriraTec.SQL_Sourcery
             //(local)\SQLEXPRESS
             //machinename\SQLEXPRESS
 
-            string ConnectionStringToUse = ".\\";
+            string instanceToUse = ".\\";
             string lowermachine = Environment.MachineName.ToLower();
             string upperMachine = Environment.MachineName;
 
             if (instances.Count == 1)
-                ConnectionStringToUse = instances[0];
+                instanceToUse = instances[0];
             else
             {
                 //Lowercase the instance list
@@ -252,22 +252,22 @@ namespace PriraTec.SQL_Sourcery
                     instances[index] = instances[index].ToLower();
 
                 if (instances.Contains(".\\"))
-                    ConnectionStringToUse = ".\\";
+                    instanceToUse = ".\\";
                 else if (instances.Contains("."))
-                    ConnectionStringToUse = ".";
+                    instanceToUse = ".";
                 else if (instances.Contains("(local)"))
-                    ConnectionStringToUse = "(local)";
+                    instanceToUse = "(local)";
                 else if (instances.Contains(lowermachine))
-                    ConnectionStringToUse = lowermachine;
+                    instanceToUse = lowermachine;
                 else if (instances.Contains(".\\sqlexpress"))
-                    ConnectionStringToUse = ".\\SQLEXPRESS";
+                    instanceToUse = ".\\SQLEXPRESS";
                 else if (instances.Contains("(local)\\sqlexpress"))
-                    ConnectionStringToUse = "(local)\\SQLEXPRESS";
+                    instanceToUse = "(local)\\SQLEXPRESS";
                 else if (instances.Contains(lowermachine + "\\sqlexpress"))
-                    ConnectionStringToUse = upperMachine + "\\SQLEXPRESS";
+                    instanceToUse = upperMachine + "\\SQLEXPRESS";
             }
 
-            return "Data Source=" + ConnectionStringToUse + ";Initial Catalog=master;Trusted_Connection=Yes";
+            return "Data Source=" + instanceToUse + ";Initial Catalog=master;Trusted_Connection=Yes";
         }
 
 
