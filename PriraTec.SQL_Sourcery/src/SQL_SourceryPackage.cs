@@ -71,12 +71,6 @@ namespace PriraTec.SQL_Sourcery
         /// <param name="e">Event args.</param>
         private void MenuItemCallback( object sender, EventArgs e )
         {
-            IVsUIShell uiShell = (IVsUIShell) GetService( typeof( SVsUIShell ) );
-            Guid cmdUIGuid = Guid.Empty;
-
-
-            int hr = VSConstants.S_OK;
-
             using ( Form1 SQLWin = new Form1() )
             {
                 // The dialog is modal, so the IDE is blocked until it closes.
